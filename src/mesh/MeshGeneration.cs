@@ -11,6 +11,31 @@ public class MeshGeneration : MonoBehaviour
 	private Mesh mesh_b;
 	private MeshFilter mesh_filter;
 
+	public enum Shape
+	{
+		StairSteps, StairBackwall, StairFrontwall, CylindricPart, Square, Triangle0, Triangle1, Hole
+	}
+
+	// The shape this piece generates, as the level sets it.
+	public Shape shape;
+
+	void Awake()
+	{
+		mesh_filter = GetComponent<MeshFilter>();
+		mesh_a = shape switch
+		{
+			Shape.StairSteps => GenerateStairSteps(),
+			Shape.StairBackwall => GenerateStairBackwall(),
+			Shape.StairFrontwall => GenerateStairFrontwall(),
+			Shape.CylindricPart => GenerateCylindricPart(),
+			Shape.Square => GenerateSquare(),
+			Shape.Triangle0 => GenerateTriangle0(),
+			Shape.Triangle1 => GenerateTriangle1(),
+			_ => GenerateHole(),
+		};
+		mesh_filter.sharedMesh = mesh_a;
+	}
+
 	public Mesh GenerateStairSteps()
 	{
 		Vector3[] vertices = new Vector3[98];
