@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator *(Vector2 a, float f) => new Vector2(a.x * f, a.y * f);
-		public static Vector2 operator *(float f, Vector2 a) => a * f;
 		public static Vector2 operator /(Vector2 a, float f) => new Vector2(a.x / f, a.y / f);
 
 		public void Normalize()
