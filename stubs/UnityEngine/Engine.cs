@@ -53,8 +53,7 @@ namespace UnityEngine
 
 		internal static void Clear()
 		{
-			objects.ForEach(o => o.components.Append<Object>(o).ToList().ForEach(d => d.destroyed = true));
-			objects.Clear();
+			objects.ToList().ForEach(Object.DestroyObject);
 			pending.Clear();
 			started.Clear();
 		}

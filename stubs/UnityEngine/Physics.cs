@@ -208,11 +208,16 @@ namespace UnityEngine
 			touching = now_touching;
 		}
 
+		private static IEnumerable<Collider> OnLayers(int layer_mask)
+		{
+			return Engine.Active<Collider>().Where(c => (layer_mask & (1 << c.gameObject.layer)) != 0);
+		}
+
 		private static bool Touch(Vector3 p, float radius, int layer_mask, out RaycastHit hit)
 		{
 			hit = default;
 			float nearest = radius;
-			foreach(Collider c in Engine.Active<Collider>().Where(c => (layer_mask & (1 << c.gameObject.layer)) != 0))
+			foreach(Collider c in OnLayers(layer_mask))
 			{
 				Vector3 q = c.ClosestPoint(p);
 				if((q - p).magnitude < nearest)
@@ -229,7 +234,7 @@ namespace UnityEngine
 		{
 			hit = default;
 			hit.distance = max_distance;
-			foreach(Collider c in Engine.Active<Collider>().Where(c => (layer_mask & (1 << c.gameObject.layer)) != 0))
+			foreach(Collider c in OnLayers(layer_mask))
 			{
 				float t = c.Raycast(ray);
 				if(t >= 0f && t <= hit.distance)
