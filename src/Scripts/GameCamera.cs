@@ -17,17 +17,15 @@ public class GameCamera : MonoBehaviour
 
 	void LateUpdate()
 	{
-		Vector2 input;
-		input = new Vector2(Input.GetAxis("ViewHorizontal"), Input.GetAxis("ViewVertical"));
+		Vector2 input = new Vector2(Input.GetAxis("ViewHorizontal"), Input.GetAxis("ViewVertical"));
 		input += core.virtual_analog_stick;
-		float factor = Mathf.Clamp01((input.magnitude - 0.25f) / 0.75f);
+		float factor = Mathf.Clamp01((input.magnitude - GameCore.analog_stick_dead_zone) / 0.75f);
 		input.Normalize();
 		input *= factor;
 
 		if (Input.GetMouseButton(1))
 		{
-			Vector2 target;
-			target = new Vector2();
+			Vector2 target = new Vector2();
 			target.x = Input.mousePosition.x * 2.0f / Screen.width - 1.0f;
 			target.y = 1.0f - Input.mousePosition.y * 2.0f / Screen.height;
 			mouse_input = Vector2.MoveTowards(mouse_input, target, Time.deltaTime * 5.0f);

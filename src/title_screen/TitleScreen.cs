@@ -8,7 +8,7 @@ public class TitleScreen : MonoBehaviour
 	private void Update()
 	{
 		Vector2 view_input = new Vector2(Input.GetAxis("ViewHorizontal"), Input.GetAxis("ViewVertical"));
-		float view_length = Mathf.Clamp01((view_input.magnitude - 0.25f) / 0.75f);
+		float view_length = Mathf.Clamp01((view_input.magnitude - GameCore.analog_stick_dead_zone) / 0.75f);
 		view_input.Normalize();
 		view_input *= view_length;
 
