@@ -115,10 +115,10 @@ public class Sphere : MonoBehaviour
 	public bool CanMove()
 	{
 		Ray ray = new Ray(rigidbody.position, core.down);
-		float radius_1 = radius * 0.5f;
-		float radius_2 = radius * 1.0f;
+		float cast_radius = radius * 0.5f;
+		float cast_distance = radius * 1.0f;
 		RaycastHit info;
-		if(Physics.SphereCast(ray, radius_1, out info, radius_2, world_layer_mask))
+		if(Physics.SphereCast(ray, cast_radius, out info, cast_distance, world_layer_mask))
 		{
 			Debug.DrawLine(ray.origin, info.point, Color.blue, 0);
 			return true;

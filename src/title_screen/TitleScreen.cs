@@ -14,10 +14,10 @@ public class TitleScreen : MonoBehaviour
 
 		if(Input.GetMouseButton(1))
 		{
-			Vector2 m;
-			m.x = Input.mousePosition.x * 2.0f / Screen.width - 1.0f;
-			m.y = 1.0f - Input.mousePosition.y * 2.0f / Screen.height;
-			mouse_input = Vector2.MoveTowards(mouse_input, m, Time.deltaTime * 5.0f);
+			Vector2 target;
+			target.x = Input.mousePosition.x * 2.0f / Screen.width - 1.0f;
+			target.y = 1.0f - Input.mousePosition.y * 2.0f / Screen.height;
+			mouse_input = Vector2.MoveTowards(mouse_input, target, Time.deltaTime * 5.0f);
 		}
 		else
 		{
@@ -27,10 +27,10 @@ public class TitleScreen : MonoBehaviour
 		if(view_input.magnitude > 1.0f)
 			view_input.Normalize();
 
-		float rotation_x = view_input.x * 30.0f;
-		float rotation_y = view_input.y * 30.0f;
+		float yaw = view_input.x * 30.0f;
+		float pitch = view_input.y * 30.0f;
 
-		transform.localRotation = Quaternion.Euler(new Vector3(rotation_y, rotation_x, 0));
+		transform.localRotation = Quaternion.Euler(new Vector3(pitch, yaw, 0));
 		transform.localPosition = transform.localRotation * (Vector3.back * 5.0f);
 
 		if(Input.GetButtonDown("Reset"))
