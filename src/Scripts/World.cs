@@ -110,7 +110,7 @@ public class World : MonoBehaviour
 		}
 
 		material.SetVector("_Gravity", Physics.gravity.normalized);
-		for(int i = 0; i < 4; i ++)
+		for(int i = 0; i < GameCore.max_spheres; i ++)
 		{
 			if(core.spheres[i] != null)
 			{

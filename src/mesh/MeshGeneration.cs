@@ -44,8 +44,8 @@ public class MeshGeneration : MonoBehaviour
 
 		for(int i = 0; i < num_steps; i++)
 		{
-			float x = (float)i / (float)num_steps - 0.5f;
-			float x2 = (float)(i+1) / (float)num_steps - 0.5f;
+			float x = (float)i / num_steps - 0.5f;
+			float x2 = (float)(i+1) / num_steps - 0.5f;
 			vertices[v].x = x;
 			vertices[v].y = x;
 			vertices[v].z = -0.5f;
@@ -70,8 +70,8 @@ public class MeshGeneration : MonoBehaviour
 
 		for(int i = 0; i < num_steps; i++)
 		{
-			float x  = (float)(i+0) / (float)num_steps - 0.5f;
-			float x2 = (float)(i+1) / (float)num_steps - 0.5f;
+			float x  = (float)(i+0) / num_steps - 0.5f;
+			float x2 = (float)(i+1) / num_steps - 0.5f;
 			vertices[v].x =  x2;
 			vertices[v].y =  x;
 			vertices[v].z = -0.5f;
@@ -141,8 +141,8 @@ public class MeshGeneration : MonoBehaviour
 
 		for(int i = 0; i < num_steps; i++)
 		{
-			float x = (float)(i+0) / (float)num_steps - 0.5f;
-			float x2 = (float)(i+1) / (float)num_steps - 0.5f;
+			float x = (float)(i+0) / num_steps - 0.5f;
+			float x2 = (float)(i+1) / num_steps - 0.5f;
 			vertices[v].x = x;
 			vertices[v].y = x;
 			vertices[v].z =  0.5f;
@@ -192,7 +192,7 @@ public class MeshGeneration : MonoBehaviour
 		vertices[v].z = -0.5f;
 		normals[v] = Vector3.back;
 		v++;
-		vertices[v].x = -0.5f + 1.0f/8.0f;
+		vertices[v].x = -0.5f + 1.0f/num_steps;
 		vertices[v].y = -0.5f;
 		vertices[v].z = -0.5f;
 		normals[v] = Vector3.back;
@@ -200,8 +200,8 @@ public class MeshGeneration : MonoBehaviour
 
 		for(int i = 1; i < num_steps; i++)
 		{
-			float x =  (float)(i+0) / (float)num_steps - 0.5f;
-			float x2 = (float)(i+1) / (float)num_steps - 0.5f;
+			float x =  (float)(i+0) / num_steps - 0.5f;
+			float x2 = (float)(i+1) / num_steps - 0.5f;
 			vertices[v].x = x;
 			vertices[v].y = x;
 			vertices[v].z = -0.5f;
@@ -246,8 +246,8 @@ public class MeshGeneration : MonoBehaviour
 		for(int i = 0; i <= num_arc_segments; i++)
 		{
 			float angle = Mathf.PI * 0.5f * i / num_arc_segments;
-			float x = (float)Mathf.Sin(angle);
-			float y = (float)Mathf.Cos(angle);
+			float x = Mathf.Sin(angle);
+			float y = Mathf.Cos(angle);
 			Vector3 normal = new Vector3(-x, y, 0);
 			vertices[v].x = x - 0.5f;
 			vertices[v].y = 0.5f - y;
@@ -269,8 +269,8 @@ public class MeshGeneration : MonoBehaviour
 		for(int i = 0; i <= num_arc_segments; i++)
 		{
 			float angle = Mathf.PI * 0.5f * i / num_arc_segments;
-			float x = (float)Mathf.Sin(angle);
-			float y = (float)Mathf.Cos(angle);
+			float x = Mathf.Sin(angle);
+			float y = Mathf.Cos(angle);
 			vertices[v].x = x - 0.5f;
 			vertices[v].y = 0.5f - y;
 			vertices[v].z =  0.5f;
@@ -286,8 +286,8 @@ public class MeshGeneration : MonoBehaviour
 		for(int i = 0; i <= num_arc_segments; i++)
 		{
 			float angle = Mathf.PI * 0.5f * i / num_arc_segments;
-			float x = (float)Mathf.Sin(angle);
-			float y = (float)Mathf.Cos(angle);
+			float x = Mathf.Sin(angle);
+			float y = Mathf.Cos(angle);
 			vertices[v].x = x - 0.5f;
 			vertices[v].y = 0.5f - y;
 			vertices[v].z = -0.5f;
